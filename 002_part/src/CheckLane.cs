@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CheckLane : MonoBehaviour {
+
+	/// <summary>
+	/// References a Lane and has no behaviour of its own.
+	/// </summary>
+	public Lane lane;
+
+
+}
