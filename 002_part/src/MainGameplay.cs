@@ -472,14 +472,14 @@ public class MainGameplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A completed view credits 1000. The stored money is updated first and the field is copied
-	/// from it, so the two stay equal.
+	/// A completed view credits 1000 to the current money. The stored money is updated first and
+	/// the field is copied from it, so the two stay equal.
 	/// </summary>
 	void onMediaFinished(bool viewCompleted)
 	{
 		if(viewCompleted == true)
 		{
-			Level.SetMoney(Level.GetMoney()+1000);
+			Level.SetMoney(money+1000);
 			money = Level.GetMoney();
 		}
 	}
@@ -742,6 +742,7 @@ public class MainGameplay : MonoBehaviour
 		// and calls ShowNext.
 		Level.SetLastTutorial(tutorial.curr_tut-1);
 		Level.SetMoney(money);
+		Level.SetLastDrivingVehicle(curr_driving_vehicle);
 		Level.SetCurrentTime(sky_script.Cycle.Hour);
 		Level.SetMilk(animals.milk);
 		Level.SetEggs(animals.egs);

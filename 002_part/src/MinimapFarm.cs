@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MinimapFarm : MonoBehaviour
+{
+	public GameObject lock_mark;
+
+	public void Unlock()
+	{
+		lock_mark.SetActive(false);
+	}
+}
