@@ -25,14 +25,14 @@ public class Farm : MonoBehaviour
 	{
 		box = GetComponent<BoxCollider>();
 		control_texture = new string('0', GRID * GRID).ToCharArray();
-		for(int i=0; i<plants.Length; i++)
-		{
-			plants[i].farm = this;
-		}
 	}
 
 	void Start()
 	{
+		for(int i=0; i<plants.Length; i++)
+		{
+			plants[i].farm = this;
+		}
 		paintedPixels = Level.GetFarmPaintedPixels(id);
 		string tex = Level.GetFarmControlTexture(id);
 		if(tex.Length == GRID * GRID)

@@ -63,7 +63,8 @@ public static class Level
 	public static void SetCurrentTime(float v) { PlayerPrefs.SetFloat("current_time", v); }
 
 	public static int GetLastTutorial() { return PlayerPrefs.GetInt("last_tutorial", 0); }
-	public static void SetLastTutorial(int v) { PlayerPrefs.SetInt("last_tutorial", v); }
+	// SaveGame stores the step before the current one; at step 0 that is the first step, not -1.
+	public static void SetLastTutorial(int v) { PlayerPrefs.SetInt("last_tutorial", Mathf.Max(v, 0)); }
 
 	public static int GetTotalTime() { return PlayerPrefs.GetInt("total_time", 0); }
 	public static void SetTotalTime(int v) { PlayerPrefs.SetInt("total_time", v); }

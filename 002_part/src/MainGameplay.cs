@@ -999,6 +999,8 @@ public class MainGameplay : MonoBehaviour
 	{
 		Level.SetSetDrivingPopup(1);
 		Panel_choose_drivingmode.SetActive(false);
+		// The new game hid the dashboard for the popup; it comes back with the chosen steering.
+		HideMainPanels(true);
 		for (int i=0; i<vehicles.Count; i++)
 		{
 			vehicles[i].vController.RefreshSteeringMode();

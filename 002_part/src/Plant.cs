@@ -9,7 +9,7 @@ public class Plant : MonoBehaviour
 	[HideInInspector]
 	public int current_stage = -1;
 
-	void Awake()
+	void Start()
 	{
 		for(int i=0; i<stages.Length; i++)
 		{
