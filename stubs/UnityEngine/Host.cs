@@ -72,6 +72,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			Resources.assets.Clear();
 			Physics.contacts.Clear();
+			Physics.colliders.Clear();
 			Errors.Clear();
 			Time.time = 0f;
 			Time.deltaTime = 0f;

@@ -107,6 +107,8 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		internal static Dictionary<(int, int), (Collider, Collider)> contacts = new Dictionary<(int, int), (Collider, Collider)>();
+		// The colliders found by this frame's step; queries skip those gone since.
+		internal static List<Collider> colliders = new List<Collider>();
 
 		static List<T> Live<T>() where T : Component
 		{
@@ -122,7 +124,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			foreach (Rigidbody body in Live<Rigidbody>()) body.Step(dt);
-			List<Collider> cols = Live<Collider>();
+			List<Collider> cols = colliders = Live<Collider>();
 			int n = cols.Count;
 			Vector3[] min = new Vector3[n], max = new Vector3[n];
 			Rigidbody[] bodies = new Rigidbody[n];
@@ -179,9 +181,9 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			Vector3 d = direction.normalized;
-			foreach (Collider c in Live<Collider>())
+			foreach (Collider c in Time.timeScale > 0f ? colliders : Live<Collider>())
 			{
-				if ((layerMask & (1 << c.go.layer)) == 0) continue;
+				if (!c.Live || (layerMask & (1 << c.go.layer)) == 0) continue;
 				c.Bounds(out Vector3 min, out Vector3 max);
 				if (origin.x >= min.x && origin.x <= max.x && origin.y >= min.y && origin.y <= max.y && origin.z >= min.z && origin.z <= max.z) continue;
 				float t0 = 0f, t1 = maxDistance;
