@@ -207,7 +207,7 @@ public class JobsMachineTests
 		for (int r = 0; r < 3; r++)
 		{
 			PlayerPrefs.DeleteAll();
-			PlayerPrefs.SetInt("device_range", r);
+			Lines("level SetDeviceRange " + r);
 			Play.Start();
 			Lines("wait 2.1");
 			Camera cam = M.main_camera.GetComponent<Camera>();

@@ -81,6 +81,7 @@ public static class Level
 
 	// SETTINGS
 	public static int GetDeviceRange() { return PlayerPrefs.GetInt("device_range", 1); }
+	public static void SetDeviceRange(int v) { PlayerPrefs.SetInt("device_range", v); }
 	public static float GetSensitivity() { return PlayerPrefs.GetFloat("sensitivity", 1f); }
 	public static int GetSpeed() { return PlayerPrefs.GetInt("speed_unit", 0); }
 
