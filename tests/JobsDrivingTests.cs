@@ -189,6 +189,7 @@ public class JobsDrivingTests
 		Vehicle t = m.vehicles[2];
 		Assert.Equal((1, sp[0].position), (t.main_id, t.transform.position));
 		Assert.Same(m.minimap.vehicles[7], t.minimap_icon);
+		Assert.Equal(1, Level.GetOwnedVehicle(1));
 		Play.Do("main SpawnVehicle 11");
 		Trailer p = m.machineries[5];
 		Assert.Equal((11, sp[1].position), (p.main_id, p.transform.position));

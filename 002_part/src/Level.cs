@@ -27,6 +27,7 @@ public static class Level
 		int def = (id == 0 || id == 5 || id == 8 || id == 10 || id == 13 || id == 16 || id == 18) ? 1 : 0;
 		return PlayerPrefs.GetInt("owned_vehicle_" + id, def);
 	}
+	public static void SetOwnedVehicle(int id, int v) { PlayerPrefs.SetInt("owned_vehicle_" + id, v); }
 
 	public static int GetLastDrivingVehicle() { return PlayerPrefs.GetInt("last_driving_vehicle", 0); }
 	public static void SetLastDrivingVehicle(int v) { PlayerPrefs.SetInt("last_driving_vehicle", v); }

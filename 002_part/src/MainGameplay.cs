@@ -888,6 +888,8 @@ public class MainGameplay : MonoBehaviour
 		// reuses points.
 		new_spawn_vehicles_count = (new_spawn_vehicles_count+1)%map.spawnpoints_new_purchased.Length;
 
+		// A bought vehicle is owned, so that a saved game brings it back.
+		Level.SetOwnedVehicle(v_id, 1);
 		PlayGameServices.unlockAchievement ("YOUR_ACHIEVEMENT_ID_2", true);
 	}
 
