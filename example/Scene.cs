@@ -96,6 +96,18 @@ public static class Scene
 		return a;
 	}
 
+	// n blank panels, inactive, numbered after name.
+	static GameObject[] Hidden(GameObject parent, string name, int n)
+	{
+		GameObject[] g = new GameObject[n];
+		for (int i = 0; i < n; i++)
+		{
+			g[i] = Child(parent, name + i);
+			g[i].SetActive(false);
+		}
+		return g;
+	}
+
 	static Transform[] Points(GameObject parent, string name, params Vector3[] at)
 	{
 		Transform[] t = new Transform[at.Length];
@@ -392,24 +404,12 @@ public static class Scene
 		Animals animals = Child(Root, "Animals").AddComponent<Animals>();
 
 		GameObject tg = Child(Root, "Tutorial");
-		GameObject[] steps = new GameObject[10];
-		for (int i = 0; i < 10; i++)
-		{
-			steps[i] = Child(tg, "tutorial_step" + i);
-			steps[i].SetActive(false);
-		}
 		Tutorial tutorial = tg.AddComponent<Tutorial>();
-		tutorial.tutorial_containers = steps;
+		tutorial.tutorial_containers = Hidden(tg, "tutorial_step", 10);
 
 		GameObject pg = Child(Root, "PauseMenu");
-		GameObject[] panels = new GameObject[4];
-		for (int i = 0; i < 4; i++)
-		{
-			panels[i] = Child(pg, "pause_panel" + i);
-			panels[i].SetActive(false);
-		}
 		PauseMenu pause = pg.AddComponent<PauseMenu>();
-		pause.panels = panels;
+		pause.panels = Hidden(pg, "pause_panel", 4);
 
 		GameObject cg = Child(Root, "MainCamera");
 		cg.tag = "MainCamera";

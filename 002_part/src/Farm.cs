@@ -92,14 +92,15 @@ public class Farm : MonoBehaviour
 		Level.SetFarmCutPlants(id, new string(cut));
 	}
 
+	// only a vehicle's body collider counts, not its child triggers
+	private Vehicle VehicleBody(Collider col)
+	{
+		return col.isTrigger ? null : col.GetComponentInParent<Vehicle>();
+	}
+
 	void OnTriggerEnter(Collider col)
 	{
-		// only a vehicle's body collider counts, not its child triggers
-		if(col.isTrigger)
-		{
-			return;
-		}
-		Vehicle v = col.GetComponentInParent<Vehicle>();
+		Vehicle v = VehicleBody(col);
 		if(v == null)
 		{
 			return;
@@ -124,11 +125,7 @@ public class Farm : MonoBehaviour
 
 	void OnTriggerExit(Collider col)
 	{
-		if(col.isTrigger)
-		{
-			return;
-		}
-		Vehicle v = col.GetComponentInParent<Vehicle>();
+		Vehicle v = VehicleBody(col);
 		if(v == null)
 		{
 			return;

@@ -28,7 +28,6 @@ namespace UnityEngine
 		{
 			Time.deltaTime = FrameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			Input.BeginFrame();
 			List<Behaviour> live = new List<Behaviour>();
 			foreach (GameObject go in objects.ToArray())
@@ -77,7 +76,6 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
-			Time.frameCount = 0;
 			Input.acceleration = Vector3.zero;
 			Input.EndFrame();
 			Input.BeginFrame();
@@ -269,8 +267,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime => Host.FrameTime;
-		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 	}
 
@@ -285,7 +281,6 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) => pending.Add(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-		public static bool GetKey(KeyCode key) => down.Contains(key);
 
 		internal static void BeginFrame() { down = pending; pending = new HashSet<KeyCode>(); }
 		internal static void EndFrame() => down.Clear();
@@ -294,11 +289,9 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => System.Console.WriteLine(message);
-		public static void LogWarning(object message) => System.Console.WriteLine(message);
 		public static void LogError(object message) => System.Console.Error.WriteLine(message);
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
 	public static class Resources
@@ -313,7 +306,6 @@ namespace UnityEngine
 		}
 
 		public static Object Load(string path) => assets.TryGetValue(path, out Object o) ? o : null;
-		public static T Load<T>(string path) where T : Object => Load(path) as T;
 	}
 
 	public static class PlayerPrefs
@@ -346,7 +338,6 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) => data.ContainsKey(key);
-		public static void DeleteKey(string key) => data.Remove(key);
 		public static void DeleteAll() => data.Clear();
 
 		public static void SetInt(string key, int value) => data[key] = "i" + value.ToString(inv);

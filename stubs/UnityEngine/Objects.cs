@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public class HideInInspector : System.Attribute { }
 
-	public enum Space { World, Self }
-
 	public class Object
 	{
 		static int nextId;
@@ -18,8 +16,6 @@ namespace UnityEngine
 		string objectName = "";
 
 		public virtual string name { get => objectName; set => objectName = value; }
-
-		public int GetInstanceID() => id;
 
 		static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 		public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
@@ -31,8 +27,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => Host.Clone(original, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Host.Clone(original, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Host.Clone(original, position, rotation);
 
 		public static void Destroy(Object o) { if (o) Host.destroyQueue.Add(o); }
 
@@ -85,12 +79,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(System.Type type)
-		{
-			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			return null;
-		}
-
 		public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
 
@@ -117,7 +105,6 @@ namespace UnityEngine
 		public string tag { get => go.tag; set => go.tag = value; }
 
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(System.Type type) => go.GetComponent(type);
 		public T GetComponentInChildren<T>() => transform.FindIn<T>(true);
 		public T[] GetComponentsInChildren<T>()
 		{
@@ -166,7 +153,6 @@ namespace UnityEngine
 			return new Coroutine();
 		}
 
-		public void StopAllCoroutines() { coroutines.Clear(); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -178,7 +164,6 @@ namespace UnityEngine
 		internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get => lp; set => lp = value; }
-		public Quaternion localRotation { get => lr; set => lr = value; }
 		public Vector3 localScale { get => ls; set => ls = value; }
 		public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 		public Vector3 position { get => p == null ? lp : p.TransformPoint(lp); set => lp = p == null ? value : p.InverseTransformPoint(value); }
@@ -228,13 +213,8 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-		public void Rotate(Vector3 euler, Space space = Space.Self)
-		{
-			if (space == Space.Self) lr = lr * Quaternion.Euler(euler);
-			else rotation = Quaternion.Euler(euler) * rotation;
-		}
+		public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
 
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 

@@ -24,13 +24,11 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity, centerOfMass;
 		public RigidbodyConstraints constraints;
-		public float mass = 1f, drag;
-		public bool isKinematic, useGravity = true;
-		Vector3 dv, dw;
+		public float mass = 1f;
+		Vector3 dv;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => dv += Change(force, mode);
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => dw += Change(torque, mode);
 
 		Vector3 Change(Vector3 f, ForceMode mode)
 		{
@@ -46,10 +44,7 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			velocity += dv;
-			angularVelocity += dw;
-			dv = dw = Vector3.zero;
-			if (isKinematic) return;
-			if (drag > 0f) velocity *= Mathf.Max(0f, 1f - drag * dt);
+			dv = Vector3.zero;
 			Vector3 move = velocity * dt;
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) move.x = 0f;
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) move.y = 0f;
@@ -98,9 +93,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider;
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
 	}
 
 	public static class Physics

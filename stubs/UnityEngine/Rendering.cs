@@ -17,7 +17,6 @@ namespace UnityEngine
 		Material[] mats;
 
 		public Material material { get => mat ?? (mat = new Material()); set { mat = value; mats = null; } }
-		public Material sharedMaterial { get => material; set => material = value; }
 		public Material[] materials { get => mats ?? new[] { material }; set { mats = value; mat = value.Length > 0 ? value[0] : null; } }
 
 		// Seen when within the main camera's far clip plane.
@@ -51,8 +50,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public LightShadows shadows;
-		public float intensity = 1f;
-		public Color color = Color.white;
 	}
 
 	public static class RenderSettings
@@ -72,7 +69,6 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		public float orthographicSize = 5f;
 		public float farClipPlane = 1000f;
-		public float fieldOfView = 60f;
 		public float[] layerCullDistances = new float[32];
 
 		// The active camera tagged MainCamera.
@@ -98,8 +94,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public bool loop;
-		public float volume = 1f;
 		bool playing;
 
 		public bool isPlaying => playing && enabled && go.activeInHierarchy;
