@@ -109,6 +109,13 @@ public class JobsMachineTests
 		Assert.Equal(0f, Play.Driven.vController.handbrakeValue);
 		Lines("wait 4");
 		Assert.Equal(0f, trailer.remorca_pivot_bena.localEulerAngles.x);
+		// back onto the point with the trailer empty: the tractor is not held
+		Vector3 at = Play.Driven.transform.position;
+		float yaw = Play.Driven.transform.eulerAngles.y;
+		Place(Play.Driven, at.x, at.z - 30f, yaw);
+		Place(Play.Driven, at.x, at.z, yaw);
+		Assert.True(trailer.remorca_particles.emit);
+		Assert.Equal(0f, Play.Driven.vController.handbrakeValue);
 		Assert.Empty(Host.Errors);
 	}
 

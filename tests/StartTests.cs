@@ -31,7 +31,8 @@ public class StartTests
 	{
 		MainGameplay m = Play.New();
 		Play.Do("main DrivingModeSet", "wait 1.5", "input SteerRight true", "input Gas true", "wait 2", "input Gas false");
-		m.SwitchActiveVehicle();
+		// a bought tractor1 is listed last now, but before combina0 (id 5) once resumed in id order
+		Play.Do("main SpawnVehicle 1", "main SwitchActiveVehicle");
 		Vehicle c = m.vehicles[1];
 		c.combine_harvest_progress = 37f;
 		c.harvested_plant_type = 1;
@@ -53,13 +54,13 @@ public class StartTests
 		m.SaveGame();
 
 		m = Play.Start();
-		Assert.Equal(1, m.curr_driving_vehicle);
+		Assert.Equal((2, 5), (m.curr_driving_vehicle, Play.Driven.main_id));
 		Near(tractor, m.vehicles[0]);
 		Assert.Equal(yaw, m.vehicles[0].transform.eulerAngles.y, 2);
-		Near(new Vector3(15f, 0f, 0f), m.vehicles[1]);
+		Near(new Vector3(15f, 0f, 0f), m.vehicles[2]);
 		Near(new Vector3(5f, 0f, -12f), m.machineries[3]);
-		Assert.Equal((fuel, 150f), (m.vehicles[0].current_fuel_left, m.vehicles[1].current_fuel_left));
-		Assert.Equal((37f, 1), (m.vehicles[1].combine_harvest_progress, m.vehicles[1].harvested_plant_type));
+		Assert.Equal((fuel, 150f), (m.vehicles[0].current_fuel_left, m.vehicles[2].current_fuel_left));
+		Assert.Equal((37f, 1), (m.vehicles[2].combine_harvest_progress, m.vehicles[2].harvested_plant_type));
 		Assert.True(m.machineries[3].percent_loaded == 22f && m.machineries[3].remorca_porumb.activeSelf);
 		Assert.Equal("12,345", m.val_money.text);
 		Assert.Equal(18.5f, m.sky_script.Cycle.Hour);

@@ -742,7 +742,8 @@ public class MainGameplay : MonoBehaviour
 		// and calls ShowNext.
 		Level.SetLastTutorial(tutorial.curr_tut-1);
 		Level.SetMoney(money);
-		Level.SetLastDrivingVehicle(curr_driving_vehicle);
+		// A resume rebuilds the list in id order: store the driven vehicle's place in that list.
+		Level.SetLastDrivingVehicle(vehicles.FindAll(v => v.main_id < vehicles[curr_driving_vehicle].main_id).Count);
 		Level.SetCurrentTime(sky_script.Cycle.Hour);
 		Level.SetMilk(animals.milk);
 		Level.SetEggs(animals.egs);

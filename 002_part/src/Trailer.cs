@@ -145,8 +145,8 @@ public class Trailer : MonoBehaviour {
 				unload_harvest = true;
 
 				//brake the vehicle if attached to that one
-				if (attached_to_vehicle) {
-					// The towing vehicle is held still for as long as the trailer is tipping.
+				if (attached_to_vehicle && percent_loaded>0f) {
+					// The towing vehicle is held still while a load is tipped; an empty trailer is not held.
 					attached_to_vehicle.vController.handbrakeValue = 1f;
 				}
 			}
