@@ -94,6 +94,29 @@ public class JobsFieldTests
 	}
 
 	[Fact]
+	public void CombineWithAHeaderFillsFromField0UpToItsCapacity()
+	{
+		Begin();
+		Do("main SwitchActiveVehicle");
+		Hitch(0);
+		V.combine_capacity = 20f;
+		V.transform.position = new Vector3(0f, 0f, 40f);
+		Do("vehicle Work true", "input Gas true", "wait 2");
+		Assert.NotEqual("0 %", M.val_progress.text);
+		Do("wait 3");
+		Assert.Equal((20f, 0), (V.combine_harvest_progress, V.harvested_plant_type));
+		Assert.Equal("100 %", M.val_progress.text);
+		// the corn header on a new strip
+		Do("vehicle DetachTrailer");
+		Hitch(4);
+		V.combine_capacity = 40f;
+		V.transform.position = new Vector3(-10f, 0f, 40f);
+		Do("wait 5");
+		Assert.Equal((40f, 1), (V.combine_harvest_progress, V.harvested_plant_type));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void BuyingField1AndChoosingSeed()
 	{
 		Begin();

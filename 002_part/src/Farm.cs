@@ -56,20 +56,19 @@ public class Farm : MonoBehaviour
 		tot_cu_plants = Level.GetFarmTotCutPlants(id);
 	}
 
-	public void Paint(Vector3 position)
+	// true when the cell there was newly painted
+	public bool Paint(Vector3 position)
 	{
 		Vector3 p = transform.InverseTransformPoint(position);
 		int x = Mathf.FloorToInt((p.x - box.center.x) / box.size.x * GRID + GRID / 2f);
 		int z = Mathf.FloorToInt((p.z - box.center.z) / box.size.z * GRID + GRID / 2f);
-		if(x < 0 || x >= GRID || z < 0 || z >= GRID)
+		if(x < 0 || x >= GRID || z < 0 || z >= GRID || control_texture[z * GRID + x] != '0')
 		{
-			return;
+			return false;
 		}
-		if(control_texture[z * GRID + x] == '0')
-		{
-			control_texture[z * GRID + x] = '1';
-			paintedPixels++;
-		}
+		control_texture[z * GRID + x] = '1';
+		paintedPixels++;
+		return true;
 	}
 
 	public int GetProgressBar()

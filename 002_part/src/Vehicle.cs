@@ -164,7 +164,12 @@ public class Vehicle : MonoBehaviour
 		if(working && trailer != null && trailer.id != 3 && current_farm != -1 && entered_farm)
 		{
 			Vector3 pos = (trailer.center_of_action != null) ? trailer.center_of_action.position : trailer.transform.position;
-			main.farms[current_farm].Paint(pos);
+			// a combine with a header (0 wheat, 4 corn) gains a unit for each newly cut cell, up to its capacity
+			if(main.farms[current_farm].Paint(pos) && tractor_or_combine == 1 && (trailer.id == 0 || trailer.id == 4))
+			{
+				combine_harvest_progress = Mathf.Min(combine_harvest_progress + 1f, combine_capacity);
+				harvested_plant_type = (trailer.id == 0) ? 0 : 1;
+			}
 		}
 	}
 
