@@ -7,7 +7,8 @@ using UnityEngine;
 
 // Executes the commands of the start, one line at a time, on the scene that Scene.Build made.
 //   wait S | key NAME | tilt X | show
-//   <target> <Method> [args]      target: main tutorial pause input wheel vehicle controller level
+//   <target> <Method> [args]      target: main tutorial pause input wheel vehicle controller level photo,
+//                                 or a GameObject field of MainGameplay (msg_animals SetActive true)
 //   set <target> <field> <value>
 public class Commands
 {
@@ -80,7 +81,10 @@ public class Commands
 		case "vehicle": return m.vehicles[m.curr_driving_vehicle];
 		case "controller": return m.vehicles[m.curr_driving_vehicle].vController;
 		case "level": return null;
+		case "photo": return Scene.Photo;
 		}
+		FieldInfo f = typeof(MainGameplay).GetField(name);
+		if (f != null && f.FieldType == typeof(GameObject)) return f.GetValue(m);
 		throw new System.ArgumentException("unknown target " + name);
 	}
 
@@ -183,6 +187,8 @@ public class Commands
 			}
 			output.WriteLine(count == 0 ? s + " none" : s.ToString());
 		}
+		output.WriteLine("shadow: " + P(d.GetComponentInChildren<BlobShadowController>().transform.position));
+		output.WriteLine("photo: " + N(Scene.Photo.left_part.localEulerAngles.z) + " " + N(Scene.Photo.right_part.localEulerAngles.z));
 		output.WriteLine("hour: " + m.sky_script.Cycle.Hour.ToString("F1", inv));
 	}
 }

@@ -11,6 +11,7 @@ public static class Scene
 	public static MainGameplay Main;
 	public static InputController Inputs;
 	public static SpawnPool Traffic;
+	public static PhotoScene Photo;
 
 	static Material on, off;
 
@@ -183,6 +184,7 @@ public static class Scene
 		v.low_beams = Lights(root, "low_beam", 2, 2.5f);
 		v.high_beams = Lights(root, "high_beam", 2, 2.5f);
 		v.reverse_lights = Lights(root, "reverse_light", 2, -2.5f);
+		Child(root, "blob_shadow", 0f, 8.25f, 0f).AddComponent<BlobShadowController>();
 		if (combine)
 		{
 			// Trailer reads the Vehicle two levels above the unload trigger.
@@ -423,6 +425,7 @@ public static class Scene
 
 		Inputs = Child(Root, "InputController").AddComponent<InputController>();
 		TouchSteeringWheel wheel = Child(Root, "TouchSteeringWheel").AddComponent<TouchSteeringWheel>();
+		Photo = Child(Root, "PhotoScene").AddComponent<PhotoScene>(); // its two parts: blank, from Fill
 
 		// last, so that everything above has woken before its Awake
 		GameObject mg = Child(Root, "MainGameplay");

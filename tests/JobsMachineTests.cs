@@ -56,7 +56,7 @@ public class JobsMachineTests
 	{
 		Assert.Contains("createBanner", Log(() => Play.New()));
 		Assert.DoesNotContain("loadModule inapp", Log(() => M.CloseMsgPanel()));
-		M.msg_animals.SetActive(true);
+		Lines("msg_animals SetActive true");
 		Assert.Contains("loadModule inapp: played", Log(() => M.CloseMsgPanel()));
 		Assert.Equal(21000, M.money);
 
