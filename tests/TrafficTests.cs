@@ -207,6 +207,7 @@ public class TrafficTests
 			Assert.Equal(0, n[2] * l * r); // the hazard lights flash together
 		}
 		Put(c, c.transform.position, 5); // reused: the hazard lights stop
+		Assert.Equal(-0.4f, c.GetComponent<Rigidbody>().centerOfMass.y, 3); // lowered once, not again
 		Assert.Equal(new[] { 0, 0, 0 }, Blink(c));
 		Assert.Empty(Host.Errors);
 	}
@@ -218,6 +219,7 @@ public class TrafficTests
 		Transform[] route = cars[0].waypoints;
 		AI_Car loop = Put(cars[0], V(-200f, -150f), 39); // closed, as spawned: after the last waypoint, the first
 		AI_Car end = Put(cars[1], V(-10f, -200f), 1, false, new[] { route[4], route[5] });
+		loop.player = null; // the loop goes on with no player
 		Play.Do("wait 1.5");
 		Assert.True(loop.gameObject.activeSelf && loop.transform.position.z < -161f && loop.transform.forward.z < -0.99f);
 		Assert.False(end.gameObject.activeSelf);

@@ -91,6 +91,8 @@ public class AI_Car : MonoBehaviour {
 	}
 	
 	public void Initiate (AI_Traffic m_trafficScript, bool m_closed, Transform[] m_waypoints, int m_currentWaypoint, Transform m_player, bool m_highway, bool m_lightsOn){
+		// The centre is lowered from the computed one, so a reused instance is not lowered again.
+		GetComponent<Rigidbody>().ResetCenterOfMass();
 		GetComponent<Rigidbody>().centerOfMass = new Vector3(GetComponent<Rigidbody>().centerOfMass.x, GetComponent<Rigidbody>().centerOfMass.y-0.4f, GetComponent<Rigidbody>().centerOfMass.z);
 		// A reused instance may still hold velocity from its previous life.
 		GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -99,6 +101,8 @@ public class AI_Car : MonoBehaviour {
 		crashed = false;
 		
 		avarii = false;
+		blinking_left = false;
+		blinking_right = false;
 		
 		trafficScript = m_trafficScript;
 		
@@ -107,6 +111,7 @@ public class AI_Car : MonoBehaviour {
 		currentWaypoint = m_currentWaypoint;
 		player = m_player;
 		highway = m_highway;
+		hw_speed_set = false;
 		
 		lights = m_lightsOn;
 		
@@ -115,11 +120,9 @@ public class AI_Car : MonoBehaviour {
 		if(trailer != null) trailer.transform.parent = null;
 		
 		if(car_color != null){
-			// Each spawn gets its own material copy, so recolouring never touches other cars
-			// sharing the original.
-			Material colorMaterial = new Material(car_color.material);
-			colorMaterial.color = GetRandomColor();
-			car_color.material = colorMaterial;
+			// The renderer's own material instance is recoloured, so recolouring never touches other
+			// cars sharing the original and a reuse makes no new copy.
+			car_color.material.color = GetRandomColor();
 		}
 		
 		Lights(lights);
@@ -382,7 +385,7 @@ public class AI_Car : MonoBehaviour {
 		if(GetComponent<Rigidbody>().velocity.magnitude >= maxSpeed_toSet){
 			Vector3 tempV = GetComponent<Rigidbody>().velocity.normalized;
 			
-			maxSpeed_toSet = 9 - Mathf.Abs(inputSteer)*9/10f*2.5f;
+			maxSpeed_toSet = Mathf.Max(0f, 9 - Mathf.Abs(inputSteer)*9/10f*2.5f);
 			
 			float d = 0.5f;
 			
@@ -438,9 +441,9 @@ public class AI_Car : MonoBehaviour {
 			}
 		}
 		
-		// Wheel spin is visual only and skipped beyond 40 units from the player. It turns 4.5
-		// degrees per unit of speed per step.
-		if(Vector3.Distance(player.transform.position, transform.position) < 40){
+		// Wheel spin is visual only and skipped with no player or beyond 40 units from it. It turns
+		// 4.5 degrees per unit of speed per step.
+		if(player != null && Vector3.Distance(player.transform.position, transform.position) < 40){
 			wheel_fl.Rotate(new Vector3(GetComponent<Rigidbody>().velocity.magnitude*4.5f, 0, 0));
 			wheel_fr.Rotate(new Vector3(-GetComponent<Rigidbody>().velocity.magnitude*4.5f, 0, 0));
 			wheel_rl.Rotate(new Vector3(GetComponent<Rigidbody>().velocity.magnitude*4.5f, 0, 0));

@@ -29,6 +29,8 @@ namespace UnityEngine
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => dv += Change(force, mode);
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
+		// The computed centre: these bodies hold their mass at their origin.
+		public void ResetCenterOfMass() => centerOfMass = Vector3.zero;
 
 		Vector3 Change(Vector3 f, ForceMode mode)
 		{
