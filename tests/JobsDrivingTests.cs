@@ -177,6 +177,12 @@ public class JobsDrivingTests
 		m.tutorial.CloseCurrent();
 		Play.Do("key Escape", "key Escape");
 		Assert.False(On(m.tutorial.tutorial_containers[1]));
+		// the last step shown over a pause, then closed: the next pause shows none
+		Play.Do("set tutorial curr_tut 9", "tutorial ShowNext", "key Escape", "key Escape", "tutorial CloseCurrent", "key Escape", "key Escape");
+		Assert.Equal(-1, System.Array.FindIndex(m.tutorial.tutorial_containers, On));
+		// a second save adds only the time played since the first
+		Play.Do("main SaveGame", "wait 2.1", "main SaveGame", "key Escape");
+		Assert.Equal("0:00:03", m.pause_menu.val_total_time.text);
 		Assert.Empty(Host.Errors);
 	}
 

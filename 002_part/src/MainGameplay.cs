@@ -738,6 +738,8 @@ public class MainGameplay : MonoBehaviour
 		}
 
 		Level.SetTotalTime(Level.GetTotalTime() + playtime_seconds);
+		// Counted again from this save, so the next one adds only the time since.
+		playtime_seconds = 0;
 		// One less than the current step is stored. On load, OnEnable assigns it back to curr_tut
 		// and calls ShowNext.
 		Level.SetLastTutorial(tutorial.curr_tut-1);

@@ -45,6 +45,8 @@ public class Tutorial : MonoBehaviour {
 	public void ShowPause () {
 		if (was_active) {
 			tutorial_containers[curr_tut].SetActive(true);
+			// Restored once, so a later pause after the last step has closed restores nothing.
+			was_active = false;
 		}
 	}
 }
