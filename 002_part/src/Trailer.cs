@@ -155,7 +155,8 @@ public class Trailer : MonoBehaviour {
 	
 	void OnTriggerExit(Collider col) {
 
-		if (col.tag=="point_unload") {
+		// Only the tipping trailer tips at the sale point, as on entering it.
+		if (id==3 && col.tag=="point_unload") {
 			if (current_point!=null) current_point.Unhide();
 
 			//close the back
@@ -323,8 +324,8 @@ public class Trailer : MonoBehaviour {
 					remorca_pivot_bena.localEulerAngles = new Vector3(Mathf.LerpAngle(remorca_pivot_bena.localEulerAngles.x, -30f, Time.deltaTime*1f), remorca_pivot_bena.localEulerAngles.y, remorca_pivot_bena.localEulerAngles.z);
 					remorca_pivot_usa.localEulerAngles = new Vector3(Mathf.LerpAngle(remorca_pivot_usa.localEulerAngles.x, 30f, Time.deltaTime*1f), remorca_pivot_usa.localEulerAngles.y, remorca_pivot_usa.localEulerAngles.z);
 
-					//if moved the whole way
-					if (remorca_pivot_bena.localEulerAngles.x<-29f) {
+					//if moved the whole way (the angle reads 0..360, so -29 is taken as a signed angle)
+					if (Mathf.DeltaAngle(0f, remorca_pivot_bena.localEulerAngles.x)<-29f) {
 						remorca_pivot_bena.localEulerAngles = new Vector3(-30f, remorca_pivot_bena.localEulerAngles.y, remorca_pivot_bena.localEulerAngles.z);
 						unloading_harvest_anim = 0;
 					}
@@ -333,7 +334,7 @@ public class Trailer : MonoBehaviour {
 					remorca_pivot_usa.localEulerAngles = new Vector3(remorca_pivot_usa.localEulerAngles.x, remorca_pivot_usa.localEulerAngles.y, Mathf.LerpAngle(remorca_pivot_usa.localEulerAngles.z, 30f, Time.deltaTime*1f));
 					
 					//if moved the whole way
-					if (remorca_pivot_bena.localEulerAngles.z<-29f) {
+					if (Mathf.DeltaAngle(0f, remorca_pivot_bena.localEulerAngles.z)<-29f) {
 						remorca_pivot_bena.localEulerAngles = new Vector3(remorca_pivot_bena.localEulerAngles.x, remorca_pivot_bena.localEulerAngles.y, -30f);
 						unloading_harvest_anim = 0;
 					}
