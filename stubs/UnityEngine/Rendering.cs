@@ -7,7 +7,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 
 		public Material() { name = "Material"; }
-		public Material(Material source) { name = source.name; color = source.color; }
 	}
 
 	public class Renderer : Component
