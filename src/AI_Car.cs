@@ -548,7 +548,7 @@ public class AI_Car : MonoBehaviour {
 		}
 		
 		//Update which waypoint to target as we reach each one
-		if((relativeVector).magnitude < 1){
+		if(relativeVector.magnitude < 1){
 			currentWaypoint++;
 			if(currentWaypoint >= waypoints.Length){
 				if(closed){

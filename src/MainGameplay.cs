@@ -158,7 +158,7 @@ public class MainGameplay : MonoBehaviour
 			Resources.Load("Maps/map" + Level.GetMap()),
 			Vector3.zero,
 			Quaternion.identity
-			) as GameObject;
+			);
 		map = map_temp.GetComponent<Map>();
 		map.main = this;
 		farms = map.farms;
@@ -197,7 +197,7 @@ public class MainGameplay : MonoBehaviour
 							Resources.Load("Vehicles/" + GetVehicleByID(i)),
 							map.spawnpoints_by_id[tractor_spawn].transform.position,
 							map.spawnpoints_by_id[tractor_spawn].transform.rotation
-							) as GameObject;
+							);
 						vehicles.Add(temp_veh.GetComponent<Vehicle>());
 						vehicles[veh_count].main = this;
 						vehicles[veh_count].vController.main = this;
@@ -244,7 +244,7 @@ public class MainGameplay : MonoBehaviour
 							Resources.Load("Vehicles/" + GetVehicleByID(i)),
 							map.spawnpoints_by_id[spawn_same_as_trailer].transform.position,
 							map.spawnpoints_by_id[spawn_same_as_trailer].transform.rotation
-							) as GameObject;
+							);
 						machineries.Add(temp_veh.GetComponent<Trailer>());
 						machineries[mach_count].main = this;
 						mach_count++;
@@ -293,12 +293,12 @@ public class MainGameplay : MonoBehaviour
 								Level.GetVehiclePosY(i),
 								Level.GetVehiclePosZ(i)
 							),
-							Quaternion.Euler((new Vector3(
+							Quaternion.Euler(new Vector3(
 								Level.GetVehicleRotX(i),
 								Level.GetVehicleRotY(i),
 								Level.GetVehicleRotZ(i)
-								)))
-							) as GameObject;
+								))
+							);
 						vehicles.Add(temp_veh.GetComponent<Vehicle>());
 						vehicles[veh_count].main = this;
 						vehicles[veh_count].vController.main = this;
@@ -328,12 +328,12 @@ public class MainGameplay : MonoBehaviour
 								Level.GetVehiclePosY(i),
 								Level.GetVehiclePosZ(i)
 								),
-							Quaternion.Euler((new Vector3(
+							Quaternion.Euler(new Vector3(
 								Level.GetVehicleRotX(i),
 								Level.GetVehicleRotY(i),
 								Level.GetVehicleRotZ(i)
-								)))
-							) as GameObject;
+								))
+							);
 						machineries.Add(temp_veh.GetComponent<Trailer>());
 						machineries[mach_count].main = this;
 						mach_count++;
@@ -346,13 +346,13 @@ public class MainGameplay : MonoBehaviour
 		traffic_scripts = new AI_Traffic[map.waypoints.Length];
 		for(int i=0; i < map.waypoints.Length;i++)
 		{
-			bool d = false;
+			bool lights_on = false;
 			if(Level.free_ride == 0)
-				d = false;
+				lights_on = false;
 			traffic_scripts[i] = gameObject.AddComponent<AI_Traffic>();
 			traffic_scripts[i].main = this;
 			traffic_scripts[i].Go(map.waypoints[i].gameObject,vehicles[curr_driving_vehicle].gameObject, 
-			                      150,250, map.waypoints[i].closed,map.waypoints[i].Highway,map.waypoints[i].max_cars,false,d);
+			                      150,250, map.waypoints[i].closed,map.waypoints[i].Highway,map.waypoints[i].max_cars,false,lights_on);
 		}
 
 		// CAMERA
@@ -379,7 +379,7 @@ public class MainGameplay : MonoBehaviour
 			Resources.Load("Minimaps/map_" + Level.GetMap()),
 			Vector3.zero,
 			Quaternion.identity
-			) as GameObject;
+			);
 		minimap = minimap_temp.GetComponent<Minimap>();
 		minimap.transform.parent = Minimap_parent;
 		// Vehicles are added before machinery. minimap_veh_count then indexes minimap.vehicles in
@@ -624,7 +624,7 @@ public class MainGameplay : MonoBehaviour
 
 						// Trailer fill as a whole percent, e.g. 30 loaded of 120 capacity gives 25
 						// %.
-						val_progress.text =( (int)((float)vehicles[curr_driving_vehicle].trailer.percent_loaded/(float)vehicles[curr_driving_vehicle].trailer.trailer_load_capacity*100.0f) ).ToString() + " %";
+						val_progress.text =( (int)(vehicles[curr_driving_vehicle].trailer.percent_loaded/vehicles[curr_driving_vehicle].trailer.trailer_load_capacity*100.0f) ).ToString() + " %";
 					}
 					else
 					{
@@ -666,8 +666,8 @@ public class MainGameplay : MonoBehaviour
 					val_progress.gameObject.SetActive(true);
 				}
 				// Combine fill as a truncated percent of combine_capacity.
-				int a = (int)((vehicles[curr_driving_vehicle].combine_harvest_progress)/(vehicles[curr_driving_vehicle].combine_capacity)*100.0f);
-				val_progress.text = a.ToString() + " %";
+				int percent = (int)(vehicles[curr_driving_vehicle].combine_harvest_progress/vehicles[curr_driving_vehicle].combine_capacity*100.0f);
+				val_progress.text = percent.ToString() + " %";
 				
 			}
 
@@ -863,7 +863,7 @@ public class MainGameplay : MonoBehaviour
 				Resources.Load("Vehicles/" + GetVehicleByID(v_id)),
 				map.spawnpoints_new_purchased[new_spawn_vehicles_count].transform.position,
 				map.spawnpoints_new_purchased[new_spawn_vehicles_count].transform.rotation
-				) as GameObject;
+				);
 			vehicles.Add(temp_veh.GetComponent<Vehicle>());
 			vehicles[vehicles.Count-1].main = this;
 			vehicles[vehicles.Count-1].vController.main = this;
@@ -880,7 +880,7 @@ public class MainGameplay : MonoBehaviour
 				Resources.Load("Vehicles/" + GetVehicleByID(v_id)),
 				map.spawnpoints_new_purchased[new_spawn_vehicles_count].transform.position,
 				map.spawnpoints_new_purchased[new_spawn_vehicles_count].transform.rotation
-				) as GameObject;
+				);
 			machineries.Add(temp_veh.GetComponent<Trailer>());
 			machineries[machineries.Count-1].main = this;
 
@@ -912,7 +912,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_tractor,
 					new Vector3(0,106,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				vehicles[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -924,7 +924,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_combine,
 					new Vector3(0,107,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				vehicles[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -939,7 +939,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_capcombina0,
 					new Vector3(0,101,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				machineries[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -951,7 +951,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_plow,
 					new Vector3(0,102,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				machineries[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -963,7 +963,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_seed,
 					new Vector3(0,103,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				machineries[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -975,7 +975,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_remorca,
 					new Vector3(0,104,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				machineries[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -987,7 +987,7 @@ public class MainGameplay : MonoBehaviour
 					minimap_capcombina1,
 					new Vector3(0,105,0),
 					Quaternion.identity
-					) as GameObject;
+					);
 				minimap.vehicles.Add(minimap_icon_temp.transform);
 				minimap.vehicles[minimap_veh_count].parent = minimap.vehicles_parent;
 				machineries[v_id].minimap_icon = minimap.vehicles[minimap_veh_count];
@@ -1589,16 +1589,16 @@ public class MainGameplay : MonoBehaviour
 	/// Turns the unload markers on every combine on or off. The resulting state is recorded for
 	/// LateUpdate's guard.
 	/// </summary>
-	public void BluePointsCombine(bool a)
+	public void BluePointsCombine(bool on)
 	{
 		for(int i=0; i<vehicles.Count; i++)
 		{
 			if(vehicles[i].tractor_or_combine == 1)
 			{
-				vehicles[i].combine_unload_point.SetActive(a);
+				vehicles[i].combine_unload_point.SetActive(on);
 			}
 		}
-		blue_points_active = a;
+		blue_points_active = on;
 	}
 
 	private void CameraCullDistances(float normal, float t, float s)
