@@ -38,24 +38,23 @@ public class VehicleLight : MonoBehaviour
 		{
 			if (doubleMat)
 			{
-				MeshRenderer component = GetComponent<MeshRenderer>();
 				// Both material slots get the same material.
-				Material[] array = new Material[2];
+				Material[] materials = new Material[2];
 				if (on)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < materials.Length; i++)
 					{
-						array[i] = matOn;
+						materials[i] = matOn;
 					}
 				}
 				else
 				{
-					for (int j = 0; j < array.Length; j++)
+					for (int j = 0; j < materials.Length; j++)
 					{
-						array[j] = matOff;
+						materials[j] = matOff;
 					}
 				}
-				component.materials = array;
+				GetComponent<MeshRenderer>().materials = materials;
 			}
 			else if (!halo)
 			{
