@@ -1,4 +1,4 @@
-// The first commit's standalone scripts on the engine stand-in: traffic lights, railway crossing, blob shadow, photo scene.
+// The standalone scripts on the engine stand-in: traffic lights, railway crossing, blob shadow, photo scene.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue "The start": a new game's layout, and a saved game resumed on the same PlayerPrefs.
+// The start: a new game's layout, and a saved game resumed on the same PlayerPrefs.
 using UnityEngine;
 using Xunit;
 

@@ -1,8 +1,8 @@
-// The player's jobs 6-10 through the example's scene: switching, fields, fuel, rescue, minimap.
+// Switching, fields, fuel, rescue and the minimap, through the example's scene.
 using UnityEngine;
 using Xunit;
 
-public class JobsFieldTests
+public class FieldTests
 {
 	static MainGameplay M => Play.main;
 	static Vehicle V => Play.Driven;

@@ -1,9 +1,9 @@
-// The player's jobs 11-15 through the example's scene: headlights, ads, trailers, tutorial, graphics tier.
+// Headlights, ads, trailers, the tutorial and the graphics tier, through the example's scene.
 using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class JobsMachineTests
+public class MachineTests
 {
 	static MainGameplay M => Play.main;
 

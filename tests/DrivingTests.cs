@@ -1,8 +1,8 @@
-// Issue "The player's jobs" 1-5 through the example's scene.
+// Driving mode, pedals, dashboard, pause and buying, through the example's scene.
 using UnityEngine;
 using Xunit;
 
-public class JobsDrivingTests
+public class DrivingTests
 {
 	static bool On(GameObject g) => g.activeSelf;
 
@@ -29,7 +29,7 @@ public class JobsDrivingTests
 	}
 
 	[Fact]
-	public void Job1_DrivingModeSet()
+	public void ChosenDrivingModeShowsItsControlsAndTheFirstTutorialStep()
 	{
 		MainGameplay m = Play.New();
 		Play.Do("level SetDrivingMode 2", "main DrivingModeSet");
@@ -57,7 +57,7 @@ public class JobsDrivingTests
 	}
 
 	[Fact]
-	public void Job2_GasAndBrake()
+	public void GasDrivesAndTheBrakeStops()
 	{
 		MainGameplay m = Play.New();
 		Play.Do("main DrivingModeSet", "input Gas true", "wait 0.8");
@@ -107,7 +107,7 @@ public class JobsDrivingTests
 	}
 
 	[Fact]
-	public void Job3_Dashboard()
+	public void DashboardShowsTheDrivenVehicle()
 	{
 		MainGameplay m = Play.New();
 		Play.Do("main DrivingModeSet", "input Gas true", "wait 1.5");
@@ -158,7 +158,7 @@ public class JobsDrivingTests
 	}
 
 	[Fact]
-	public void Job4_Pause()
+	public void PauseStopsTheGameUntilResumed()
 	{
 		MainGameplay m = Play.New();
 		Play.Do("main DrivingModeSet", "wait 1.5");
@@ -187,7 +187,7 @@ public class JobsDrivingTests
 	}
 
 	[Fact]
-	public void Job5_Buying()
+	public void BoughtVehiclesTakeThePurchaseSpawnpointsInTurn()
 	{
 		MainGameplay m = Play.New();
 		Transform[] sp = m.map.spawnpoints_new_purchased;
